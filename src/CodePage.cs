@@ -10,6 +10,8 @@ namespace InSimClient
 	/// </summary>
 	class CodePage
 	{
+		static CodePage() { Encoding.RegisterProvider(CodePagesEncodingProvider.Instance); }
+
 		// convert cp1252+LFS color commands to unicode, trailing null termination not necessary
 		public static string GetString(byte[] bytes, int off, int len)
 		{

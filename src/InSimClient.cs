@@ -626,10 +626,15 @@ namespace InSimClient
 
 			try
 			{
-				// The dispose catch ends the receive loop after Close; no new receive is posted.
+				// The catches end the receive loop after Close, which ends a pending receive as
+				// disposed or aborted; no new receive is posted.
 				sock.EndReceiveFrom(ar, ref er);
 			}
 			catch (ObjectDisposedException)
+			{
+				return;
+			}
+			catch (SocketException)
 			{
 				return;
 			}
@@ -740,8 +745,14 @@ namespace InSimClient
 			}
 
 			// Posts the next receive only after this packet was handled; if a handler throws, the
-			// loop stops and no more packets are read.
-			sock.BeginReceiveFrom(inb, 0, 256, SocketFlags.None, ref er, new AsyncCallback(listener), null );
+			// loop stops and no more packets are read. A Close during the handling ends it too.
+			try
+			{
+				sock.BeginReceiveFrom(inb, 0, 256, SocketFlags.None, ref er, new AsyncCallback(listener), null );
+			}
+			catch (ObjectDisposedException)
+			{
+			}
 		}
         
 		void Initialize()
