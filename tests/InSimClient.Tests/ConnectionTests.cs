@@ -34,5 +34,16 @@ namespace InSimClient.Tests
 				Assert.Equal(0, host.Udp.Available);
 			}
 		}
+
+		[Fact]
+		public void DisposeSendsIscToo()
+		{
+			using (Host host = new Host())
+			{
+				host.Start();
+				host.Client.Dispose();
+				host.Expect("ISC");
+			}
+		}
 	}
 }

@@ -114,9 +114,10 @@ namespace InSimClient.Tests
 			return npl;
 		}
 
+		/// <summary>Waits for PlayerChangedAids, the last event an NPL raises.</summary>
 		public Player Join(string user, byte id)
 		{
-			return Raise(h => Client.PlayerJoinedRaceOrLeftPits += h, Npl(user, id, "XFG", 0, 0));
+			return Raise(h => Client.PlayerChangedAids += h, Npl(user, id, "XFG", 0, 0));
 		}
 
 		public void Dispose()

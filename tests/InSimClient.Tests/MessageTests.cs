@@ -21,9 +21,10 @@ namespace InSimClient.Tests
 				string text = null;
 				ManualResetEventSlim done = new ManualResetEventSlim();
 				host.Client.HiddenMessageReceived += (s, m) => { text = m.Text; done.Set(); };
-				host.Send(Host.Text(Host.Packet("MSO", 132), 4, "^Eserver \u008C"));
+				string dots = new string('.', 60);
+				host.Send(Host.Text(Host.Packet("MSO", 132), 4, "^Eserver " + dots + "\u008C"));
 				Assert.True(done.Wait(5000));
-				Assert.Equal("server \u015A", text);
+				Assert.Equal("server " + dots + "\u015A", text);
 			}
 		}
 

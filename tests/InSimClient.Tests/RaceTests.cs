@@ -54,6 +54,7 @@ namespace InSimClient.Tests
 				Assert.False(alice.IsInSphere(10, 20, 3, 1));
 				Assert.True(alice.IsInRectangle(9, 11, 19, 21));
 				Assert.False(alice.IsInRectangle(11, 12, 19, 21));
+				Assert.False(alice.IsInRectangle(9, 11, 19, 19.5));
 				Assert.Equal(5, alice.Distance(bob));
 				Assert.Equal(20, InSimClient.Angle(350, 10));
 				Assert.Equal(20, InSimClient.Angle(10, 350));
