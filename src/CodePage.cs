@@ -29,14 +29,14 @@ namespace InSimClient
 				if(bytes[i] == 0) // we want Trim-feature
 					break;
 
-				if(bytes[i] == (byte)'^')
+				if(bytes[i] == (byte)'^' && !cpParsing)
 				{
 					cpParsing = true;
 					continue;
 				}
 
-				// Only the letters in this switch change the code page; any other byte after "^"
-				// is kept together with the "^" as two bytes of text.
+				// Only the letters in this switch change the code page; any other byte after "^",
+				// "^" itself too, is kept together with the "^" as two bytes of text.
 				if(cpParsing)
 				{
 					// change encoding
@@ -54,7 +54,13 @@ namespace InSimClient
 					cpParsing = false;
 				}
 				else // normal text
-					sb.Append(enc.GetString(bytes, i, 1));
+				{
+					// In code page 932 a lead byte and the byte after it make one character.
+					int n = (enc.CodePage == 932 && i+1 < off+len
+						&& ((bytes[i] >= 0x81 && bytes[i] <= 0x9F) || (bytes[i] >= 0xE0 && bytes[i] <= 0xFC))) ? 2 : 1;
+					sb.Append(enc.GetString(bytes, i, n));
+					i += n-1;
+				}
 			}
 
 			return sb.ToString();
@@ -86,6 +92,7 @@ namespace InSimClient
 					{
 						cpParsing = false;
 						tmp.Add((byte)94); // ^
+						tmp.Add((byte)94); // ^
 					}
 					else
 						cpParsing = true;
@@ -116,9 +123,7 @@ namespace InSimClient
 				else // normal text
 				{
 					string t = c.ToString();
-					// Only the first encoded byte is kept, so a character that needs two bytes in
-					// code page 932 loses its second byte.
-					tmp.Add(enc.GetBytes(t)[0]);
+					tmp.AddRange(enc.GetBytes(t));
 				}
 			}
 
@@ -131,17 +136,23 @@ namespace InSimClient
 		{
 			bool cpParsing = false;
 			Encoding enc = Encoding.GetEncoding(1252); // LFS default codepage
+			int end = System.Math.Max(idx + len, b.Length - 1);
 
 			for(int i = charoff; i < (len+charoff); i++)
 			{
 				char c = s[i];
 				string t = c.ToString();
-				// The marker bytes themselves are copied, so idx advances once per character and b
-				// needs len free bytes from idx.
-				b[idx++] = enc.GetBytes(t)[0];
+				// The marker bytes themselves are copied and a character of code page 932 takes two
+				// bytes. b needs len free bytes from idx; past them the text may go on short of the
+				// last byte of b, left for the closing zero, and a character that no longer fits ends it.
+				byte[] e = enc.GetBytes(t);
+				if(idx + e.Length > end)
+					break;
+				e.CopyTo(b, idx);
+				idx += e.Length;
 
 				// Handle special characters from LFS, the only problem is '^' because of codepage parsing
-				if(c == '^')
+				if(c == '^' && !cpParsing)
 					cpParsing = true;
 
 				else if(cpParsing)
@@ -167,8 +178,9 @@ namespace InSimClient
 		// Create byte stream with "tight" allocation
 		public static byte[] GetBytes(string s)
 		{
-			// One byte per character: "^J" followed by three characters gives five bytes.
-			byte[] b = new byte[s.Length];
+			// At most two bytes per character, as in code page 932; cut to the bytes used below.
+			byte[] b = new byte[s.Length * 2];
+			int n = 0;
 			bool cpParsing = false;
 			Encoding enc = Encoding.GetEncoding(1252); // LFS default codepage
 
@@ -177,9 +189,11 @@ namespace InSimClient
 			{
 				char c = s[i];
 				string t = c.ToString();
-				b[i] = enc.GetBytes(t)[0]; // supposed to be always char
+				byte[] e = enc.GetBytes(t);
+				e.CopyTo(b, n);
+				n += e.Length;
 
-				if(c == '^')
+				if(c == '^' && !cpParsing)
 					cpParsing = true;
 				else if(cpParsing)
 				{
@@ -198,6 +212,7 @@ namespace InSimClient
 					cpParsing = false;
 				}
 			}
+			System.Array.Resize(ref b, n);
 			return b;
 		}
 	}

@@ -14,9 +14,9 @@ namespace InSimClient.Tests
 			{
 				host.Start();
 				Player alice = host.Connect("alice", "Alice", 1);
-				byte[] mss = Host.Text(Host.Text(Host.Packet("MSS", 116), 4, "alice"), 52, "^1hi ^C\u00C0");
+				byte[] mss = Host.Text(Host.Text(Host.Packet("MSS", 116), 4, "alice"), 52, "^1hi ^C\u00C0^J\u0093\u00FA\u0096\u007B");
 				Assert.Same(alice, host.Raise(h => host.Client.PlayerWroteMessage += h, mss));
-				Assert.Equal("^1hi \u0410", alice.LastWrittenMessage);
+				Assert.Equal("^1hi \u0410\u65E5\u672C", alice.LastWrittenMessage);
 
 				string text = null;
 				ManualResetEventSlim done = new ManualResetEventSlim();
@@ -38,6 +38,11 @@ namespace InSimClient.Tests
 				byte[] mst = host.Expect("MST");
 				Assert.Equal(68, mst.Length);
 				Assert.Equal("/msg ^C\u00C0", Encoding.Latin1.GetString(mst, 4, 8));
+
+				host.Client.Send("^J\u65E5" + new string('\u672C', 40));
+				mst = host.Expect("MST");
+				string twoByteCharacters = String.Concat(System.Linq.Enumerable.Repeat("\u0096\u007B", 29));
+				Assert.Equal("^J\u0093\u00FA" + twoByteCharacters, Encoding.Latin1.GetString(mst, 4, 64).TrimEnd('\0'));
 
 				host.Client.Send(new string('x', 100));
 				mst = host.Expect("MST");

@@ -16,6 +16,8 @@ namespace InSimClient.Tests
 			Assert.Equal("\u00C0\u0410\u00C0", CodePage.GetString(Bytes("\u00C0^C\u00C0^L\u00C0"), 0, 7));
 			Assert.Equal("^1a\u0410", CodePage.GetString(Bytes("^1a^C\u00C0\0zz"), 0, 9));
 			Assert.Equal(Bytes("x^C\u00C0^L\u00C0"), CodePage.GetBytes("x^C\u0410^L\u00C0"));
+			Assert.Equal(Bytes("^J\u0093\u00FA\u0096\u007Ba"), CodePage.GetBytes("^J\u65E5\u672Ca"));
+			Assert.Equal(Bytes("^J\u0093\u00FA\u0096\u007Ba"), CodePage.GetBytes2("^J\u65E5\u672Ca"));
 			byte[] b = new byte[4];
 			CodePage.GetBytes("^C\u0410", 0, 3, b, 1);
 			Assert.Equal(Bytes("\0^C\u00C0"), b);
