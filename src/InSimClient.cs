@@ -626,17 +626,21 @@ namespace InSimClient
 
 			try
 			{
-				// The catches end the receive loop after Close, which ends a pending receive as
-				// disposed or aborted; no new receive is posted.
+				// A Close ends a pending receive as disposed or aborted; then no new receive is
+				// posted and the loop ends.
 				sock.EndReceiveFrom(ar, ref er);
 			}
 			catch (ObjectDisposedException)
 			{
 				return;
 			}
-			catch (SocketException)
+			catch (SocketException e)
 			{
-				return;
+				if (e.SocketErrorCode == SocketError.OperationAborted)
+					return;
+				// Any other error, such as a reset from a server that is down, ends only this
+				// receive: no packet is handled and the next receive is posted.
+				goto receive;
 			}
 
 			// The first three bytes of every packet name its type, which picks the decoder below.
@@ -746,6 +750,7 @@ namespace InSimClient
 
 			// Posts the next receive only after this packet was handled; if a handler throws, the
 			// loop stops and no more packets are read. A Close during the handling ends it too.
+		receive:
 			try
 			{
 				sock.BeginReceiveFrom(inb, 0, 256, SocketFlags.None, ref er, new AsyncCallback(listener), null );
@@ -757,11 +762,11 @@ namespace InSimClient
         
 		void Initialize()
 		{
-			// The first address of the host is used both for the server endpoint and for the local
-			// bind, so the listening port is bound on that same address.
+			// The first address of the host is the server endpoint; the listening port is bound on
+			// every local address, so a server on another machine works too.
 			IPHostEntry myHost = Dns.Resolve(host);
 			lep = new IPEndPoint(myHost.AddressList[0], InSimPort);
-			IPEndPoint iep = new IPEndPoint(myHost.AddressList[0], ListeningPort);            
+			IPEndPoint iep = new IPEndPoint(IPAddress.Any, ListeningPort);            
             
 			er = (EndPoint) iep;
 
@@ -784,10 +789,11 @@ namespace InSimClient
 		{
 			byte[] p = Encoder.ISC();
 			// Sending ISC after the socket was already closed is ignored, so Close can be called
-			// from both Stop and Dispose.
+			// from both Stop and Dispose; a client that was never started sends none.
 			try
 			{
-				sock.SendTo(p, (EndPoint) lep);
+				if (lep != null)
+					sock.SendTo(p, (EndPoint) lep);
 			}
 			catch (ObjectDisposedException)
 			{				
