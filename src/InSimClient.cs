@@ -621,9 +621,6 @@ namespace InSimClient
 
 		private void listener(IAsyncResult ar)
 		{
-			// bytes is never used.
-			int bytes=Convert.ToInt32(ar.AsyncState);
-
 			try
 			{
 				// A Close ends a pending receive as disposed or aborted; then no new receive is
@@ -651,7 +648,7 @@ namespace InSimClient
 					byte verify = inb[4];	// previously sent packet id
 					// An ACK from the server is answered with an ACK that echoes the byte at
 					// offset 4.
-					sock.SendTo(Encoder.ACK(verify), (EndPoint) lep);
+					sock.SendTo(Encoder.ACK(verify), lep);
 					break;
 				case "VER":	// response to version request			
 					Decoder.VER d = new Decoder.VER(inb);
@@ -768,7 +765,7 @@ namespace InSimClient
 			lep = new IPEndPoint(myHost.AddressList[0], InSimPort);
 			IPEndPoint iep = new IPEndPoint(IPAddress.Any, ListeningPort);            
             
-			er = (EndPoint) iep;
+			er = iep;
 
 			sock.Bind(er);
                         
@@ -777,12 +774,12 @@ namespace InSimClient
           
 			// ISI must go first; the refresh interval and version requests follow it.
 			byte[] p = Encoder.ISI(AdminPass, ListeningPort, 0);          
-			sock.SendTo(p, (EndPoint) lep);
+			sock.SendTo(p, lep);
 						
 			p = Encoder.NLI(RefreshStateInterval);
-			sock.SendTo(p, (EndPoint) lep);
+			sock.SendTo(p, lep);
 			p = Encoder.VER();
-			sock.SendTo(p, (EndPoint) lep);
+			sock.SendTo(p, lep);
 		}
 
 		void Close()
@@ -793,7 +790,7 @@ namespace InSimClient
 			try
 			{
 				if (lep != null)
-					sock.SendTo(p, (EndPoint) lep);
+					sock.SendTo(p, lep);
 			}
 			catch (ObjectDisposedException)
 			{				
@@ -808,7 +805,7 @@ namespace InSimClient
 		public void Send(string action)
 		{
 			byte[] p =Encoder.MST(action);
-			sock.SendTo(p, (EndPoint) lep);
+			sock.SendTo(p, lep);
 		}
 
 		/// <summary>
@@ -820,7 +817,7 @@ namespace InSimClient
 		{
 			// Player ID is passed as 0, so the message goes to the whole connection.
 			byte[] b = Encoder.MTC(p._ConnectionNumber, 0, msg);
-			sock.SendTo(b, (EndPoint) lep);
+			sock.SendTo(b, lep);
 		}
 
 	   /// <summary>
@@ -833,7 +830,7 @@ namespace InSimClient
 			{
 				// Asks again for the NPL of each listed player; the answers come back through
 				// OnNPL and raise PlayerChangedAids.
-				sock.SendTo(Encoder.NPL(p._PlayerID), (EndPoint) lep);
+				sock.SendTo(Encoder.NPL(p._PlayerID), lep);
 			}
 		}
 
@@ -842,7 +839,7 @@ namespace InSimClient
 		/// </summary>
 		public void CancelVoting()
 		{
-			sock.SendTo(Encoder.VTC(), (EndPoint) lep);
+			sock.SendTo(Encoder.VTC(), lep);
 		}
 
 		/// <summary>
@@ -854,7 +851,7 @@ namespace InSimClient
 			// requested.
 			for (byte i =0; i <50; ++i)
 			{
-				sock.SendTo(Encoder.NCN(i), (EndPoint) lep);
+				sock.SendTo(Encoder.NCN(i), lep);
 			}			
 		}
 
