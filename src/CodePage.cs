@@ -197,8 +197,7 @@ namespace InSimClient
 					cpParsing = true;
 				else if(cpParsing)
 				{
-					char c2 = c;
-					switch(c2)
+					switch(c)
 					{
 						case ('B'): enc = Encoding.GetEncoding(1257); break;
 						case ('C'): enc = Encoding.GetEncoding(1251); break;
