@@ -25,13 +25,13 @@ namespace InSimClient
 
 
 		/// <summary>
-		/// Computes the difference in hundreths
+		/// Computes the total time in hundreths
 		/// </summary>
 		/// <param name="m"> Minutes </param>
 		/// <param name="s"> Seconds </param>
 		/// <param name="h"> Hundreths </param>
 		/// <returns> Total time in hundreths </returns>
-		private static int DSN (int m,int s,int h)
+		private static int ToHundreths (int m,int s,int h)
 		{
 			// Flattens m:s.h into hundredths so times compare as plain integers, e.g. 1:23.45
 			// gives (60+23)*100+45 = 8345.
@@ -46,7 +46,7 @@ namespace InSimClient
 		{
 			// Computed on every read from the three public fields, so it follows any direct change
 			// to min, sec or hun.
-			get { return DSN(min,sec,hun); }
+			get { return ToHundreths(min,sec,hun); }
 		}
 
 
@@ -132,7 +132,7 @@ namespace InSimClient
 		{
 			// Comparison goes through the total hundredths, so unnormalised fields such as 0:75.00
 			// and 1:15.00 compare as equal.
-			return DSN(min,sec,hun) > DSN(t.min,t.sec,t.hun);
+			return ToHundreths(min,sec,hun) > ToHundreths(t.min,t.sec,t.hun);
 		}
 
 
@@ -143,7 +143,7 @@ namespace InSimClient
 		/// <returns> true if this is equal to t </returns>
 		public bool EqualThan (Time t)
 		{
-			return DSN(min,sec,hun) == DSN(t.min,t.sec,t.hun);
+			return ToHundreths(min,sec,hun) == ToHundreths(t.min,t.sec,t.hun);
 		}
 
 		/// <summary>
@@ -153,7 +153,7 @@ namespace InSimClient
 		/// <returns> true if this is lower than t </returns>
 		public bool LowerThan (Time t)
 		{
-			return DSN(min,sec,hun) < DSN(t.min,t.sec,t.hun);
+			return ToHundreths(min,sec,hun) < ToHundreths(t.min,t.sec,t.hun);
 		}
 	}
 }
