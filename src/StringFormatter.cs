@@ -23,9 +23,9 @@ namespace InSimClient
 
 			bool space=false;
 			string tmp="";
-			string usr="";
-			char route='L';
-			char driver='8';
+			string command="";
+			char codePage='L';
+			char colour='8';
 			int lastSpC=0;
 	
 			for(int i=0; i<txt.Length; i++)
@@ -36,12 +36,12 @@ namespace InSimClient
 				if ((space==false)&&(c=='/')&&(i==0))
 				{
 					space=true;
-					usr+=c;
+					command+=c;
 				}
 				else if ((space==true)&&(c!=' '))
-					usr+=c;
+					command+=c;
 				else if ((space==true)&&(c==' '))
-				{	usr+=c;
+				{	command+=c;
 					space=false;
 				}
 				else
@@ -53,34 +53,34 @@ namespace InSimClient
 					// Tracks the most recent ^digit and ^letter codes so following lines keep the
 					// same colour and code; '8' and 'L' count as defaults and are never repeated.
 					if ((i>0)&&(txt[i-1]=='^')&&(Char.IsDigit(c)))
-						driver=c;
+						colour=c;
 					
 					if ((i>0)&&(txt[i-1]=='^')&&(Char.IsLetter(c)))
-						route=c;
+						codePage=c;
 					
 					tmp+=c;
 					// Quiet mode flushes one character sooner because a ':' is added to each line.
-					if ((tmp.Length+usr.Length>=60)||((tmp.Length+usr.Length>=59)&&(quiet))||(i==txt.Length-1))
+					if ((tmp.Length+command.Length>=60)||((tmp.Length+command.Length>=59)&&(quiet))||(i==txt.Length-1))
 					{
-						StringBuilder sb2=new StringBuilder(usr);
+						StringBuilder line=new StringBuilder(command);
 						if (quiet)
-							sb2.Append(':');
-						if (route!='L')
+							line.Append(':');
+						if (codePage!='L')
 						{
-							sb2.Append('^');
-							sb2.Append(route);
+							line.Append('^');
+							line.Append(codePage);
 						}
-						if (driver!='8')
+						if (colour!='8')
 						{
-							sb2.Append('^');
-							sb2.Append(driver);
+							line.Append('^');
+							line.Append(colour);
 						}
 						
 						// A line breaks at the last space only when one exists past the start and
 						// this is not the final character; otherwise the whole buffer is flushed.
 						if ((i!=txt.Length-1)&&(lastSpC!=0))
 						{
-							sb2.Append(tmp.Substring(0,lastSpC));
+							line.Append(tmp.Substring(0,lastSpC));
 							// The space at the break is dropped, and the rest carries over to the
 							// next line.
 							tmp=tmp.Substring(lastSpC+1);	
@@ -88,10 +88,10 @@ namespace InSimClient
 						}
 						else
 						{
-							sb2.Append(tmp);
+							line.Append(tmp);
 							tmp="";
 						}
-						Packets.Add(sb2.ToString());
+						Packets.Add(line.ToString());
 					}
 				}
 			}
